@@ -5,9 +5,9 @@ namespace IncludeBootLoader {
   class Program {
     static void Main(string[] args) {
       // IncludeBootLoaderBin Programm destination_Path applictionBinfile bootloaderBinfile
-      string applicationFile = new String(' ', 0);
-      string bootloaderFile = new String(' ', 0);
-      string projectPath = new String(' ', 0);
+      string applicationFile = "";
+      string bootloaderFile = "";
+      string projectPath = "";
 
       if (args.GetLength(0) >= 1) projectPath = args[0];
       if (args.GetLength(0) >= 2) applicationFile = args[1];
